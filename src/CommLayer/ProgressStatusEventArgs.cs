@@ -1,0 +1,10 @@
+using System;
+
+namespace CommLayer
+{
+    public class ProgressStatusEventArgs : EventArgs
+    {
+        public double Progress { get; set; }
+        public ProgressStatusEventArgs() { }
+    }
+}
