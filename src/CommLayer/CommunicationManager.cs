@@ -21,6 +21,8 @@ namespace CommLayer
 
         ICommHandler GetCommunicationHandler(CommType type);
 
+        ICommHandler GetCommunicationHandler(ProtocolType type);
+
         void InitProtocol(CommType protocolType, ICommHandler handler, byte? customRootAddress = null);
 
         void StopServices();

@@ -179,6 +179,14 @@ namespace CommLayer
         }
 
         /// <summary>
+        /// Gets communication handler of the communication type of a protocol
+        /// </summary>
+        public ICommHandler GetCommunicationHandler(ProtocolType type)
+        {
+            return GetCommunicationHandler(type.ToCommType());
+        }
+
+        /// <summary>
         /// Gets connection settings
         /// </summary>
         public Tuple<CommType, string, string> GetConnectionSettings(Tuple<CommType, string, string> settingsFileInfo)
@@ -433,7 +441,7 @@ namespace CommLayer
         {
             if (dataChangedHandler != null)
             {
-                Collector.AddTransactionIdHandler(transactionId, dataChangedHandler);
+                Collector.NotifyOnResponse(transactionId, dataChangedHandler);
             }
 
             if (transactionIdHandler != null)
@@ -465,7 +473,7 @@ namespace CommLayer
         /// </summary>
         private NetworkLayout.NetworkLayout InitNetworkLayout(CommType type, byte? customRootAddress = null)
         {
-            NetworkLayout.NetworkLayout layout = new NetworkLayout.NetworkLayout(ProtocolTypeConverter.GetProtocolType(type));
+            NetworkLayout.NetworkLayout layout = new NetworkLayout.NetworkLayout(Common.GetProtocolType(type));
 
             switch (type)
             {

@@ -294,7 +294,7 @@ namespace CommLayer
 
                 if ((ProgressReceiver == null)) return;
 
-                ProgressReceiver(this, new ProgressStatusEventArgs {Progress = Constant.ProgressStart});
+                ProgressReceiver(this, new ProgressStatusEventArgs {Progress = ProgressStart});
             }
         }
 

@@ -1,0 +1,13 @@
+namespace CommLayerInterface
+{
+    /// <summary>
+    /// Steps of a device joining an open network
+    /// </summary>
+    public enum AddedToNetworkStep
+    {
+        Failure,
+        Joining,
+        Configuring,
+        Joined
+    }
+}

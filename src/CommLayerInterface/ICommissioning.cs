@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using NetworkLayout;
+
+namespace CommLayerInterface
+{
+    /// <summary>
+    /// Communication handler that can commission the devices on its bus
+    /// </summary>
+    public interface ICommissioning
+    {
+        event EventHandler<DiscoverStatusEventArgs> CommissioningStatusEvent;
+        event EventHandler<CommissioningResultEventArgs> CommissioningDone;
+        event EventHandler DeviceInitDone;
+
+        void CommissionSingleDevice();
+        void CommissionAllDevices();
+        void CommissionUncommissionedDevices();
+        void CommissionUncommissionedDevicesAndDevicesOnShortAddress(List<byte> shortAddresses);
+        void InitAndIdentifyDevices(Dictionary<byte, bool> devices, NetworkNode node);
+        void AbortCommissioning();
+        bool AbortCommissioningSupported();
+    }
+}

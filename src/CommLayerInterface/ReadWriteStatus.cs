@@ -1,0 +1,11 @@
+namespace CommLayerInterface
+{
+    /// <summary>
+    /// Access a communication is initialised for
+    /// </summary>
+    public enum ReadWriteStatus
+    {
+        Read,
+        Write
+    }
+}
