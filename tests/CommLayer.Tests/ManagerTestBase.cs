@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using CommLayerInterface;
+using Stubs;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +22,31 @@ namespace CommLayer.Tests
         {
             Manager.StopServices();
             CommunicationManager.ResetInstance();
+        }
+
+        protected static InterfaceDeviceStandIn Device(params string[] interfaceAndPort)
+        {
+            var device = new InterfaceDeviceStandIn();
+            for (var i = 0; i < interfaceAndPort.Length; i += 2)
+            {
+                device.Interfaces.Add(new KeyValuePair<string, string>(interfaceAndPort[i], interfaceAndPort[i + 1]));
+            }
+
+            return device;
+        }
+
+        protected ICommunicationLayer InitConnected(CommType type, InterfaceDeviceStandIn device)
+        {
+            Manager.InitProtocol(type, device);
+            var layer = Manager.SwitchToProtocol(type);
+            layer.Connect();
+            return layer;
+        }
+
+        protected static T Await<T>(TaskCompletionSource<T> source)
+        {
+            Assert.True(source.Task.Wait(Timeout), "no answer in time");
+            return source.Task.Result;
         }
     }
 }
