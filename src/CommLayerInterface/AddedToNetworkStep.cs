@@ -6,8 +6,6 @@ namespace CommLayerInterface
     public enum AddedToNetworkStep
     {
         Failure,
-        Joining,
-        Configuring,
         Joined
     }
 }

@@ -5,7 +5,6 @@ namespace CommLayerInterface
     /// </summary>
     public enum GroupType
     {
-        Standard,
-        Emergency
+        Standard
     }
 }

@@ -6,7 +6,6 @@ namespace NetworkLayout
     public enum DeviceInfo
     {
         Null,
-        Ballast,
         LedDriver,
         Sensor
     }
