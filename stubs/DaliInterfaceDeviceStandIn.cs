@@ -22,7 +22,6 @@ namespace Stubs
 
         private readonly List<SimulatedDaliDevice> _bus;
         private readonly HashSet<string> _fallbacks = new HashSet<string>();
-        private readonly Dictionary<byte, List<ushort>> _memoryBanksToWrite = new Dictionary<byte, List<ushort>>();
         private volatile bool _abort;
         private int? _openedNetwork;
         private bool _communicationInitialized;
@@ -416,7 +415,7 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Keeps the memory banks to write for the device of the node, where all of them are writable
+        /// Answers whether the device of the node is on the bus and every memory bank to write is writable
         /// </summary>
         public Result SetMemorybanksToWrite(NetworkNode node, List<ushort> memorybankIds, List<ushort> writableMemoryBanks)
         {
@@ -431,7 +430,6 @@ namespace Stubs
                 return Result.InvalidState;
             }
 
-            _memoryBanksToWrite[device.ShortAddress.Value] = memorybankIds.ToList();
             return Result.Ok;
         }
 
