@@ -34,6 +34,9 @@ namespace CommLayer.Tests
             Assert.Empty(Addressed.Groups);
 
             Assert.Equal(new[] { "queried True", "added True", "removed True", "added False", "group removed True" }, _events);
+
+            Manager.InitProtocol(CommType.CommTypeLan, Device());
+            Assert.False(_proxy.QueryGroupsAllowed(new NetworkNode(ProtocolType.TCP) { Address = new DaliAddress(0) }));
         }
 
         [Fact]

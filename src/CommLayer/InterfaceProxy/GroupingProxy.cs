@@ -32,10 +32,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(node.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             return _grouping != null && _grouping.QueryGroupsAllowed(node);
         }
@@ -59,10 +56,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(device.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             if (_grouping == null)
             {
@@ -81,10 +75,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(device.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             if (_grouping == null)
             {
@@ -103,10 +94,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(node.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             if (_grouping == null)
             {
@@ -125,10 +113,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(node.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             if (_grouping == null)
             {
@@ -157,10 +142,7 @@ namespace CommLayer.InterfaceProxy
             }
 
             ICommHandler handler = _commManager.GetCommunicationHandler(network.Type);
-            if (_grouping == null)
-            {
-                _grouping = handler as IGrouping;
-            }
+            _grouping = handler as IGrouping;
 
             if (_grouping == null)
             {
