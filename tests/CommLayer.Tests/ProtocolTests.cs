@@ -14,14 +14,17 @@ namespace CommLayer.Tests
             Manager.InitProtocol(CommType.CommTypeLan, Device());
             Manager.InitProtocol(CommType.CommTypeDmx, Device());
             Manager.InitProtocol(CommType.CommTypeDali, dali);
+            Manager.SwitchToProtocol(CommType.CommTypeLan);
             var changes = 0;
-            Manager.CommunicationTypeChanged += (s, e) => changes++;
+            var seen = CommType.NotDefined;
+            Manager.CommunicationTypeChanged += (s, e) => { changes++; seen = Manager.CurrentCommType; };
 
             var layer = Manager.SwitchToProtocol(CommType.CommTypeDali);
             Manager.SwitchToProtocol(CommType.CommTypeDali);
             layer.Connect();
 
             Assert.Equal(1, changes);
+            Assert.Equal(CommType.CommTypeDali, seen);
             Assert.Same(layer, Manager.GetCurrentCommunicationLayer);
             Assert.Equal(CommType.CommTypeDali, Manager.CurrentCommType);
             Assert.Same(dali, Manager.GetCommunicationHandler(CommType.CommTypeDali));

@@ -156,8 +156,8 @@ namespace CommLayer
 
             if (_currentCommunicationLayer != _protocols[protocolType])
             {
-                IssueCommunicationTypeChanged();
                 _currentCommunicationLayer = _protocols[protocolType];
+                IssueCommunicationTypeChanged();
             }
 
             return _currentCommunicationLayer;
