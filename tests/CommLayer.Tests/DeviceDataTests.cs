@@ -46,5 +46,15 @@ namespace CommLayer.Tests
 
             Assert.Throws<ArgumentException>(() => Manager.DataContainerRead(node, 1, 0, 1));
         }
+
+        [Fact]
+        public void NodeOfUninitialisedProtocolIsAnsweredInvalidState()
+        {
+            var answer = new TaskCompletionSource<CommunicationMessage>();
+
+            Manager.DataContainerRead(new NetworkNode(ProtocolType.Dali), 1, 0, 1, m => answer.TrySetResult(m));
+
+            Assert.Equal(Result.InvalidState, Await(answer).Result);
+        }
     }
 }

@@ -553,6 +553,7 @@ namespace CommLayer
             {
                 message.Result = Result.InvalidState;
                 message.Data = new byte[1];
+                _dataCollector.MessageReceived(message);
             }
         }
 
