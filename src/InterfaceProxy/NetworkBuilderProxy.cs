@@ -21,163 +21,163 @@ namespace CommLayer.InterfaceProxy
         {
             add
             {
-                EventHandler<ResultEventArgs> areaScannedHandler = _areaScanned;
+                EventHandler<ResultEventArgs> currentHandler = _areaScanned;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _areaScanned, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _areaScanned, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
 
-                EventHandler<ResultEventArgs> areaScannedHandler = _areaScanned;
+                EventHandler<ResultEventArgs> currentHandler = _areaScanned;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _areaScanned, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _areaScanned, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
 
-        private EventHandler<ResultEventArgs> _joinComplete;
+        private EventHandler<ResultEventArgs> _deviceAdded;
         public event EventHandler<ResultEventArgs> DeviceAdded
         {
             add
             {
-                EventHandler<ResultEventArgs> areaScannedHandler = _joinComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceAdded;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _joinComplete, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceAdded, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
 
-                EventHandler<ResultEventArgs> areaScannedHandler = _joinComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceAdded;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _joinComplete, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceAdded, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
 
-        private EventHandler<ResultEventArgs> _joinNetworkComplete;
+        private EventHandler<ResultEventArgs> _deviceJoined;
         public event EventHandler<ResultEventArgs> DeviceJoined
         {
             add
             {
-                EventHandler<ResultEventArgs> areaScannedHandler = _joinNetworkComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceJoined;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _joinNetworkComplete, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceJoined, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
 
-                EventHandler<ResultEventArgs> areaScannedHandler = _joinNetworkComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceJoined;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _joinNetworkComplete, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceJoined, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
 
-        private EventHandler<ResultEventArgs> _closeNetworkComplete;
+        private EventHandler<ResultEventArgs> _networkClosed;
         public event EventHandler<ResultEventArgs> NetworkClosed
         {
             add
             {
-                EventHandler<ResultEventArgs> areaScannedHandler = _closeNetworkComplete;
+                EventHandler<ResultEventArgs> currentHandler = _networkClosed;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _closeNetworkComplete, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _networkClosed, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
 
-                EventHandler<ResultEventArgs> areaScannedHandler = _closeNetworkComplete;
+                EventHandler<ResultEventArgs> currentHandler = _networkClosed;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _closeNetworkComplete, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _networkClosed, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
-        private EventHandler<ResultEventArgs> _removeComplete;
+        private EventHandler<ResultEventArgs> _deviceRemoved;
         public event EventHandler<ResultEventArgs> DeviceRemoved
         {
             add
             {
-                EventHandler<ResultEventArgs> areaScannedHandler = _removeComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceRemoved;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _removeComplete, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceRemoved, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
 
-                EventHandler<ResultEventArgs> areaScannedHandler = _removeComplete;
+                EventHandler<ResultEventArgs> currentHandler = _deviceRemoved;
                 EventHandler<ResultEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _removeComplete, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _deviceRemoved, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
-        private EventHandler<AddedToNetworkEventArgs> _completeAddedToOpenNetwork;
+        private EventHandler<AddedToNetworkEventArgs> _addedToOpenNetwork;
         public event EventHandler<AddedToNetworkEventArgs> AddedToOpenNetwork
         {
             add
             {
-                EventHandler<AddedToNetworkEventArgs> areaScannedHandler = _completeAddedToOpenNetwork;
+                EventHandler<AddedToNetworkEventArgs> currentHandler = _addedToOpenNetwork;
                 EventHandler<AddedToNetworkEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _completeAddedToOpenNetwork, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _addedToOpenNetwork, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
-                EventHandler<AddedToNetworkEventArgs> areaScannedHandler = _completeAddedToOpenNetwork;
+                EventHandler<AddedToNetworkEventArgs> currentHandler = _addedToOpenNetwork;
                 EventHandler<AddedToNetworkEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _completeAddedToOpenNetwork, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _addedToOpenNetwork, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
         private EventHandler<StringEventArgs> _updateWaitForm;
@@ -185,25 +185,25 @@ namespace CommLayer.InterfaceProxy
         {
             add
             {
-                EventHandler<StringEventArgs> areaScannedHandler = _updateWaitForm;
+                EventHandler<StringEventArgs> currentHandler = _updateWaitForm;
                 EventHandler<StringEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _updateWaitForm, initialHandler + value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _updateWaitForm, initialHandler + value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
             remove
             {
-                EventHandler<StringEventArgs> areaScannedHandler = _updateWaitForm;
+                EventHandler<StringEventArgs> currentHandler = _updateWaitForm;
                 EventHandler<StringEventArgs> initialHandler;
                 do
                 {
-                    initialHandler = areaScannedHandler;
-                    areaScannedHandler = System.Threading.Interlocked.CompareExchange(ref _updateWaitForm, initialHandler - value, initialHandler);
+                    initialHandler = currentHandler;
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref _updateWaitForm, initialHandler - value, initialHandler);
                 }
-                while (initialHandler != areaScannedHandler);
+                while (initialHandler != currentHandler);
             }
         }
 
@@ -376,27 +376,27 @@ namespace CommLayer.InterfaceProxy
 
         private void OnNetworkClosed(ResultEventArgs args)
         {
-            _closeNetworkComplete?.Invoke(this, args);
+            _networkClosed?.Invoke(this, args);
         }
 
             private void OnDeviceJoined(ResultEventArgs args)
             {
-               _joinNetworkComplete?.Invoke(this, args);
+               _deviceJoined?.Invoke(this, args);
             }
 
             private void OnDeviceAdded(ResultEventArgs args)
             {
-               _joinComplete?.Invoke(this, args);
+               _deviceAdded?.Invoke(this, args);
             }
 
             private void OnAddedToOpenNetwork(bool result, AddedToNetworkStep step)
             {
-               _completeAddedToOpenNetwork?.Invoke(this, new AddedToNetworkEventArgs(result,step));
+               _addedToOpenNetwork?.Invoke(this, new AddedToNetworkEventArgs(result,step));
             }
 
             private void RaiseDeviceRemovedEvent(ResultEventArgs args)
             {
-               _removeComplete?.Invoke(this,args);
+               _deviceRemoved?.Invoke(this,args);
             }
 
             private void RaiseAreaScannedEvent(ResultEventArgs args)
