@@ -307,7 +307,7 @@ namespace CommLayer
         {
             int transactionId = TransactionId;
 
-            OnTransactionCompleted(transactionId, dataChangedHandler, transactionIdHandler);
+            RegisterTransactionHandlers(transactionId, dataChangedHandler, transactionIdHandler);
 
             CommunicationMessage message = new CommunicationMessage
             {
@@ -338,7 +338,7 @@ namespace CommLayer
         {
             int transactionId = TransactionId;
 
-            OnTransactionCompleted(transactionId, dataChangedHandler, transactionIdHandler);
+            RegisterTransactionHandlers(transactionId, dataChangedHandler, transactionIdHandler);
 
             CommunicationMessage message = new CommunicationMessage
             {
@@ -369,7 +369,7 @@ namespace CommLayer
         {
             int transactionId = TransactionId;
 
-            OnTransactionCompleted(transactionId, dataChangedHandler, transactionIdHandler);
+            RegisterTransactionHandlers(transactionId, dataChangedHandler, transactionIdHandler);
 
             CommunicationMessage message = new CommunicationMessage
             {
@@ -398,7 +398,7 @@ namespace CommLayer
         {
             int transactionId = TransactionId;
 
-            OnTransactionCompleted(transactionId, dataChangedHandler, transactionIdHandler);
+            RegisterTransactionHandlers(transactionId, dataChangedHandler, transactionIdHandler);
 
             CommunicationMessage message = new CommunicationMessage
             {
@@ -437,7 +437,7 @@ namespace CommLayer
         /// <summary>
         /// Registers transaction handlers
         /// </summary>
-        private void OnTransactionCompleted(Int32 transactionId, DataCollector.DataChangedHandler dataChangedHandler, TransactionIdCallback transactionIdHandler)
+        private void RegisterTransactionHandlers(Int32 transactionId, DataCollector.DataChangedHandler dataChangedHandler, TransactionIdCallback transactionIdHandler)
         {
             if (dataChangedHandler != null)
             {
@@ -570,14 +570,14 @@ namespace CommLayer
         /// </summary>
         private void IssueCommunicationTypeChanged()
         {
-            EventHandler types = CommunicationTypeChanged;
+            EventHandler handler = CommunicationTypeChanged;
 
-            if (types == null)
+            if (handler == null)
             {
                 return;
             }
 
-            types(this, new EventArgs());
+            handler(this, new EventArgs());
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace CommLayer
 
                 if (message != null)
                 {
-                    Threading.ThreadedExecution(() => MessageReceivedEvent(message));
+                    Threading.ThreadedExecution(() => OnMessageReceived(message));
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace CommLayer
             _waitPulse.Pulse();
         }
 
-        private void MessageReceivedEvent(CommunicationMessage message)
+        private void OnMessageReceived(CommunicationMessage message)
         {
             MessageReceived?.Invoke(this, new MessageReceivedEventArgs {Message = message});
         }

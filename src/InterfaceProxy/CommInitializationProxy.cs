@@ -61,7 +61,7 @@ namespace CommLayer.InterfaceProxy
           {
             commInitClass.InitializeCommunication(node, status, setFactoryMode);
           },
-          "InitiliaziteComm");
+          "InitializeComm");
       }
       else
         // Fire Event

@@ -14,8 +14,8 @@ namespace CommLayer.InterfaceProxy
 
         public DaliDiscoverProxy(ICommunicationManager commManager)
         {
-            var c = commManager.GetCommunicationHandler(commManager.CurrentCommType);
-            _daliDiscover = c as IDaliDiscover;
+            var commHandler = commManager.GetCommunicationHandler(commManager.CurrentCommType);
+            _daliDiscover = commHandler as IDaliDiscover;
         }
 
         public event EventHandler<DiscoverStatusEventArgs> DiscoverStatusEvent;

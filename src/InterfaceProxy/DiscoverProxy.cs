@@ -11,8 +11,8 @@ namespace CommLayer.InterfaceProxy
 
         public DiscoverProxy(ICommunicationManager commManager)
         {
-            var com = commManager.GetCommunicationHandler(commManager.CurrentCommType);
-            _discover = com as IDiscover;
+            var commHandler = commManager.GetCommunicationHandler(commManager.CurrentCommType);
+            _discover = commHandler as IDiscover;
         }
 
         public event EventHandler<DiscoverResultEventArgs> DiscoveryDone;
@@ -41,12 +41,12 @@ namespace CommLayer.InterfaceProxy
         {
             if (_discover == null)
             {
-                Identify_DiscoveryDone(new IdentifyResultEventArgs(Status.Error));
+                Identify_IdentifyDone(new IdentifyResultEventArgs(Status.Error));
                 return;
             }
 
-            _discover.IdentifyStatusEvent += Identify_DiscoveryStatusEvent;
-            _discover.IdentifyDone += Identify_DiscoveryDone;
+            _discover.IdentifyStatusEvent += Identify_IdentifyStatusEvent;
+            _discover.IdentifyDone += Identify_IdentifyDone;
 
             Action task = () => _discover.Identify(node);
 
@@ -68,7 +68,7 @@ namespace CommLayer.InterfaceProxy
         {
             if (_discover != null)
             {
-                _discover.IdentifyStatusEvent -= Identify_DiscoveryStatusEvent;
+                _discover.IdentifyStatusEvent -= Identify_IdentifyStatusEvent;
                 return _discover.AbortIdentify();
             }
 
@@ -113,14 +113,14 @@ namespace CommLayer.InterfaceProxy
         #endregion
 
         #region Identify
-        private void Identify_DiscoveryDone(object sender, IdentifyResultEventArgs eventArgs)
+        private void Identify_IdentifyDone(object sender, IdentifyResultEventArgs eventArgs)
         {
-            _discover.IdentifyDone -= Identify_DiscoveryDone;
-            _discover.IdentifyStatusEvent -= Identify_DiscoveryStatusEvent;
-            Identify_DiscoveryDone(eventArgs);
+            _discover.IdentifyDone -= Identify_IdentifyDone;
+            _discover.IdentifyStatusEvent -= Identify_IdentifyStatusEvent;
+            Identify_IdentifyDone(eventArgs);
         }
 
-        private void Identify_DiscoveryStatusEvent(object sender, IdentifyStatusEventArgs eventArgs)
+        private void Identify_IdentifyStatusEvent(object sender, IdentifyStatusEventArgs eventArgs)
         {
             if (IdentifyStatusEvent == null)
             {
@@ -129,7 +129,7 @@ namespace CommLayer.InterfaceProxy
             IdentifyStatusEvent(this, eventArgs);
         }
 
-        private void Identify_DiscoveryDone(IdentifyResultEventArgs args)
+        private void Identify_IdentifyDone(IdentifyResultEventArgs args)
         {
             if (IdentifyDone == null)
             {

@@ -116,7 +116,7 @@ namespace CommLayer.InterfaceProxy
             _firmwareUpdate.FirmwareUpdated -=
                 UpdateFirmware_FirmwareUpdated;
 
-            UpdateFirmware(args.Result);
+            OnFirmwareUpdated(args.Result);
         }
 
         /// <summary>
@@ -128,14 +128,14 @@ namespace CommLayer.InterfaceProxy
             object sender,
             FirmwareUpdateProgressEventArgs args)
         {
-            UpdateFirmware(args.Progress);
+            OnFirmwareUpdateProgress(args.Progress);
         }
 
         /// <summary>
         /// Raises the update firmware event using the specified result
         /// </summary>
         /// <param name="result">The result of updating the firmware</param>
-        private void UpdateFirmware(bool result)
+        private void OnFirmwareUpdated(bool result)
         {
             if (FirmwareUpdated != null)
             {
@@ -150,7 +150,7 @@ namespace CommLayer.InterfaceProxy
         /// progress amount
         /// </summary>
         /// <param name="progress">The progress of the firmware update</param>
-        private void UpdateFirmware(int progress)
+        private void OnFirmwareUpdateProgress(int progress)
         {
             if (FirmwareUpdateProgress != null)
             {
