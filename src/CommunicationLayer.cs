@@ -173,8 +173,7 @@ namespace CommLayer
 
         public void SendControlCommand(byte cmd, byte[] data)
         {
-            CommunicationMessage cmdMessage;
-            cmdMessage = new CommunicationMessage {Node = new NetworkNode(NetworkLayout.ProtocolType.Control), Cmd = new int[1]};
+            var cmdMessage = new CommunicationMessage {Node = new NetworkNode(NetworkLayout.ProtocolType.Control), Cmd = new int[1]};
             cmdMessage.Cmd[0] = cmd;
             cmdMessage.Type = MessageType.Control;
             cmdMessage.Data = data;
@@ -191,15 +190,14 @@ namespace CommLayer
         {
             if (_commHandler != null)
             {
-                var c = _commHandler.GetCommands();
-                if (c.CommandsTable.Rows.Count == 0)
+                var commands = _commHandler.GetCommands();
+                if (commands.CommandsTable.Rows.Count == 0)
                     return new Commands();
-                var result = c;
-                result.CommandsTable = c.CommandsTable
+                commands.CommandsTable = commands.CommandsTable
                     .AsEnumerable()
                     .OrderBy(x => x.Field<int>(nameof(Commands.Appid)))
                     .CopyToDataTable();
-                return result;
+                return commands;
             }
 
             return new Commands();
@@ -213,7 +211,7 @@ namespace CommLayer
         {
             if (_commHandler != null)
                 return _commHandler.GetDeviceAddresses();
-            return (new List<string>());
+            return new List<string>();
         }
 
         /// <summary>
@@ -251,13 +249,9 @@ namespace CommLayer
         /// <returns>The hardware version of a connected hardware platform, null otherwise</returns>
         public byte? GetHardwareVersion()
         {
-            switch (_commHandler)
-            {
-                case null:
-                    return null;
-                default:
-                    return _commHandler.GetHardwareVersion();
-            }
+            if (_commHandler != null)
+                return _commHandler.GetHardwareVersion();
+            return null;
         }
 
         /// <summary>
@@ -292,7 +286,7 @@ namespace CommLayer
                 _trackCounting = true;
                 _tracking = true;
 
-                if ((ProgressReceiver == null)) return;
+                if (ProgressReceiver == null) return;
 
                 ProgressReceiver(this, new ProgressStatusEventArgs {Progress = ProgressStart});
             }
@@ -427,16 +421,12 @@ namespace CommLayer
         /// </summary>
         private void UnSubscribe()
         {
-            switch (_commHandler)
-            {
-                case null:
-                    return;
-                default:
-                    _commHandler.ConnectionStatusChanged -= Handler_ConnectionStatusChanged;
-                    _receiver.MessageReceived -= Handler_MessageReceived;
-                    _commHandler.LogMessageEvent -= Handler_LogMessageEvent;
-                    break;
-            }
+            if (_commHandler == null)
+                return;
+
+            _commHandler.ConnectionStatusChanged -= Handler_ConnectionStatusChanged;
+            _receiver.MessageReceived -= Handler_MessageReceived;
+            _commHandler.LogMessageEvent -= Handler_LogMessageEvent;
         }
 
         /// <summary>

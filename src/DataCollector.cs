@@ -39,11 +39,6 @@ namespace CommLayer
 
         public void LoggingMessage(CommunicationMessage message)
         {
-            if (Logging == null)
-            {
-                return;
-            }
-
             Logging?.Invoke(message);
         }
 

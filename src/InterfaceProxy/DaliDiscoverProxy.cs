@@ -104,7 +104,7 @@ namespace CommLayer.InterfaceProxy
 
         public bool AbortScanSupported()
         {
-            return _daliDiscover == null ? false : _daliDiscover.AbortScanSupported();
+            return _daliDiscover != null && _daliDiscover.AbortScanSupported();
         }
 
         public bool AbortDeviceIdentificationSupported()

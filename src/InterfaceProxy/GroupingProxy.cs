@@ -158,13 +158,12 @@ namespace CommLayer.InterfaceProxy
             ICommHandler handler = _commManager.GetCommunicationHandler(network.Type);
 
             _grouping = handler as IGrouping;
-            IGrouping grouping = _grouping;
-            if (grouping == null)
+            if (_grouping == null)
             {
                 return;
             }
 
-            grouping.ClearGroups(network);
+            _grouping.ClearGroups(network);
         }
 
         private void OnGroupQueried(object sender, ResultEventArgs args)
