@@ -439,32 +439,32 @@ namespace CommLayer
         {
             if (_tracking && (!_trackCounting || _amountOfFeatures > 0) && _numberOfMessagesBeforeStart == 0)
             {
-                double currentProcess;
+                double currentProgress;
 
                 // current progress; 1 - remaining messages to be sent divided by sent messages
                 double remainingMessages = _sender.MessageCount() - _numberOfOtherMessages;
                 if (_numberOfMessages != 0)
-                    currentProcess = ProgressComplete -
+                    currentProgress = ProgressComplete -
                                      remainingMessages / _numberOfMessages * ProgressComplete;
                 else
-                    currentProcess = ProgressComplete;
+                    currentProgress = ProgressComplete;
 
                 if (_amountOfFeatures > 0)
                 {
-                    currentProcess = currentProcess / _amountOfFeatures +
+                    currentProgress = currentProgress / _amountOfFeatures +
                                      ProgressComplete / _amountOfFeatures * _currentHandledFeature;
 
                     if ((int) remainingMessages == 0)
                         _currentHandledFeature++;
                 }
 
-                currentProcess = Math.Max(ProgressStart, currentProcess);
-                currentProcess = Math.Min(ProgressComplete, currentProcess);
+                currentProgress = Math.Max(ProgressStart, currentProgress);
+                currentProgress = Math.Min(ProgressComplete, currentProgress);
 
                 if (ProgressReceiver != null)
-                    ProgressReceiver(this, new ProgressStatusEventArgs {Progress = currentProcess});
+                    ProgressReceiver(this, new ProgressStatusEventArgs {Progress = currentProgress});
 
-                if (currentProcess > ProgressEnd)
+                if (currentProgress > ProgressEnd)
                     TrackStop();
             }
 

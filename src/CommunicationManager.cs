@@ -589,7 +589,7 @@ namespace CommLayer
 
             if (connectedInterface != null)
             {
-                selectedInterface   = communicationHandler.GetFirstConnectedInterface().Name;
+                selectedInterface   = connectedInterface.Name;
                 selectedPort        = selectedInterface.Equals(Strings.EmptyValue) ? null : communicationHandler.GetPortOfFirstConnectedInterface()?.Name;
             }
             else

@@ -32,9 +32,7 @@ namespace CommLayer.InterfaceProxy
             _discover.DiscoverStatusEvent += Discover_DiscoverStatusEvent;
             _discover.DiscoveryDone += Discover_DiscoveryDone;
 
-            Action task = () => _discover.Discover(node);
-
-            Threading.ThreadedExecution(task, 21600);
+            Threading.ThreadedExecution(() => _discover.Discover(node), 21600);
         }
 
         public void Identify(NetworkNode node)
@@ -48,9 +46,7 @@ namespace CommLayer.InterfaceProxy
             _discover.IdentifyStatusEvent += Identify_IdentifyStatusEvent;
             _discover.IdentifyDone += Identify_IdentifyDone;
 
-            Action task = () => _discover.Identify(node);
-
-            Threading.ThreadedExecution(task, 21591);
+            Threading.ThreadedExecution(() => _discover.Identify(node), 21591);
         }
         
         public bool AbortDiscover()
